@@ -67,6 +67,7 @@ namespace Neodynamic.CF.Barcode2D
 		/// </summary>
 		public Barcode2D()
 		{
+			bc = new Barcode(this);
 		}
 		#endregion
 

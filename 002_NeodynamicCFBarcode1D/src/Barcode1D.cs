@@ -14,6 +14,22 @@ namespace Neodynamic.CF.Barcode1D
     [DefaultProperty("Code")]
     public class Barcode1D : System.Windows.Forms.Control
     {
+        #region "Members"
+        /// <summary>
+        /// The engine draws through gBarcode, the Graphics of the off-screen image.
+        /// </summary>
+        internal Graphics gBarcode = null;
+        internal Barcode bc = null;
+        private Image imgBitmap = null;
+        private bool _drawingSuspended = false;
+        #endregion
+
+        /// <summary>Creates the control and its engine.</summary>
+        public Barcode1D()
+        {
+            bc = new Barcode(this);
+        }
+
         #region "Convenient Properties"
         /// <summary>
         /// Being static, this value is shared by every Barcode1D in the process rather than set per
@@ -46,6 +62,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.Text = value; this.Invalidate();
                 }	
         }
 
@@ -55,6 +72,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.BarColor = value; this.Invalidate();
                 }	
         }
 
@@ -64,6 +82,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.BorderColor = value; this.Invalidate();
                 }	
         }
 
@@ -73,6 +92,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.BorderWidth = value; this.Invalidate();
                 }	
         }
 
@@ -82,6 +102,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.BarHeight = value; this.Invalidate();
                 }	
         }
 
@@ -92,6 +113,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.BarWidth = value; this.Invalidate();
                 }	
         }
 
@@ -101,6 +123,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.BarRatio = value; this.Invalidate();
                 }	
 
         }
@@ -116,6 +139,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.CodabarStartChar = value; this.Invalidate();
                 }	
 
         }
@@ -128,6 +152,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.CodabarStopChar = value; this.Invalidate();
                 }	
 
         }
@@ -142,6 +167,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.DisplayStartStopChar = value; this.Invalidate();
                 }                                  
 
         }            
@@ -153,6 +179,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.Code = value; this.Invalidate();
                 }	
         }
 
@@ -166,6 +193,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.AddChecksum = value; this.Invalidate();
                 }	
         }
 
@@ -175,6 +203,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.GuardBar = value; this.Invalidate();
                 }	
         }
 
@@ -184,6 +213,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.GuardBarHeight = value; this.Invalidate();
                 }	
         }
 
@@ -194,6 +224,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.Code128CharSet = value; this.Invalidate();
                 }	
         }
 
@@ -203,6 +234,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.PlanetHeightTallBar = value; this.Invalidate();
                 }	
         }
 
@@ -212,6 +244,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.PlanetHeightShortBar = value; this.Invalidate();
                 }	
         }
 
@@ -221,6 +254,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.PostnetHeightTallBar = value; this.Invalidate();
                 }	
         }
 
@@ -230,6 +264,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.PostnetHeightShortBar = value; this.Invalidate();
                 }	
         }
 
@@ -240,6 +275,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.Symbology = value; this.Invalidate();
                 }	
         }
 
@@ -249,6 +285,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.QuietZoneWidth = value; this.Invalidate();
                 }	
         }     
         
@@ -262,6 +299,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.DisplayChecksum = value; this.Invalidate();
                 }	
         }
 
@@ -271,6 +309,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.DisplayCode = value; this.Invalidate();
                 }	
         }        
 
@@ -281,6 +320,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.TextAlignment = value; this.Invalidate();
                 }	
         }
 
@@ -291,6 +331,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.CodeAlignment = value; this.Invalidate();
                 }	
         }
 
@@ -300,6 +341,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.TopMargin = value; this.Invalidate();
                 }	
         }
 
@@ -309,6 +351,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.BottomMargin = value; this.Invalidate();
                 }	
         }
 
@@ -318,6 +361,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.Extended = value; this.Invalidate();
                 }	
         }
 
@@ -328,6 +372,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.EanUpcSupplement = value; this.Invalidate();
                 }	
         }
 
@@ -337,6 +382,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.EanUpcSupplementTopMargin = value; this.Invalidate();
                 }	
         }
 
@@ -346,6 +392,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.EanUpcSupplementSeparation = value; this.Invalidate();
                 }	
         }
 
@@ -356,6 +403,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.EanUpcSupplementCode = value; this.Invalidate();
                 }	
         }
 
@@ -366,6 +414,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.UpcESystem = value; this.Invalidate();
                 }	
         }
 
@@ -376,6 +425,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.Postal4StateTrackerBarHeight = value; this.Invalidate();
                 }	
         }
 
@@ -385,6 +435,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.Postal4StateTrackerBarWidth = value; this.Invalidate();
                 }	
         }
 
@@ -395,6 +446,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.Postal4StateBarsSpacing = value; this.Invalidate();
                 }	
         }
 
@@ -404,6 +456,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.Postal4StateAddStartStopChar = value; this.Invalidate();
                 }	
         }
 
@@ -418,7 +471,7 @@ namespace Neodynamic.CF.Barcode1D
         public BearerBarStyle BearerBarStyle
         {
             set
-            {}	
+            {bc.BearerBarStyle = value; this.Invalidate();}	
         }
 
 
@@ -429,6 +482,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.BearerBarWidth = value; this.Invalidate();
                 }	
         }
 
@@ -442,6 +496,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.DisplayLightMarginIndicator = value; this.Invalidate();
 
                 }	
         }
@@ -459,7 +514,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             get
             {
-                    return default(bool);
+                    return bc.IsCodeValid;
             }
         }
 
@@ -470,6 +525,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.UspsFimPattern = value; this.Invalidate();
                 }
 
         }
@@ -480,6 +536,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.UspsHorizontalBarsCount = value; this.Invalidate();
                 }
 
         }
@@ -493,6 +550,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.TelepenEncoding = value; this.Invalidate();
                 }
         }
 
@@ -502,6 +560,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.PharmacodeThinBarWidth = value; this.Invalidate();
                 }	
         }
 
@@ -512,6 +571,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.PharmacodeThickBarWidth = value; this.Invalidate();
                 }	
         }
 
@@ -521,6 +581,7 @@ namespace Neodynamic.CF.Barcode1D
         {
             set
             {
+                bc.PharmacodeBarsSpacing = value; this.Invalidate();
                 }	
         }
 
@@ -535,6 +596,9 @@ namespace Neodynamic.CF.Barcode1D
         /// </summary>
         public void Save(System.IO.Stream stream, System.Drawing.Imaging.ImageFormat format)
         {
+            // Made anew, the image shows the current settings.
+            GenerateBarcode();
+            imgBitmap.Save(stream, format);
             }
 
         /// <summary>
@@ -543,20 +607,26 @@ namespace Neodynamic.CF.Barcode1D
         /// </summary>
         public void Save(string fileName, System.Drawing.Imaging.ImageFormat format)
         {
+            using (System.IO.Stream file = System.IO.File.Create(fileName))
+                Save(file, format);
             }
 
         #endregion
 
         public void SuspendDrawing()
         {
+            _drawingSuspended = true;
             }
 
         public void ResumeDrawing()
         {
+            _drawingSuspended = false;
+            this.Invalidate();
             }
 
         protected override void OnPaintBackground(PaintEventArgs e)
         {
+            // Nothing: OnPaint's image covers the client area, so it does not flicker.
             }
 
         /// <summary>
@@ -565,6 +635,11 @@ namespace Neodynamic.CF.Barcode1D
         /// </summary>
         protected override void OnPaint(PaintEventArgs e)
         {
+            if (_drawingSuspended)
+                return;
+            GenerateBarcode();
+            e.Graphics.DrawImage(imgBitmap, 0, 0);
+            base.OnPaint(e);
             }
 
         /// <summary>
@@ -573,7 +648,27 @@ namespace Neodynamic.CF.Barcode1D
         /// </summary>
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
+            this.Invalidate();
             }
+
+        /// <summary>
+        /// Makes the image at client size: measures, scales to fit undistorted, draws.
+        /// </summary>
+        private void GenerateBarcode()
+        {
+            gBarcode?.Dispose();
+            imgBitmap?.Dispose();
+            imgBitmap = new Bitmap(Math.Max(1, this.ClientSize.Width), Math.Max(1, this.ClientSize.Height));
+            gBarcode = Graphics.FromImage(imgBitmap);
+            gBarcode.Clear(this.BackColor);
+            SizeF size = bc.Render(false);
+            float scale = Math.Min(imgBitmap.Width / size.Width, imgBitmap.Height / size.Height);
+            // An empty layout has nothing to scale.
+            if (!float.IsInfinity(scale))
+                gBarcode.ScaleTransform(scale, scale);
+            bc.Render(true);
+        }
 
         }
 }

@@ -1,0 +1,113 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Reflection;
+using Neodynamic.CF.Barcode2D;
+using Xunit;
+using ZXing;
+using ZXing.PDF417;
+
+public class Barcode2DTests
+{
+    static void SetLicensed(bool licensed) =>
+        typeof(Barcode2D).GetField("_cfLicenseValidated", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, licensed);
+
+    /// <summary>Sets the control up as a program does, resizes it (which generates the image) and saves it.</summary>
+    internal static Bitmap Draw(Action<Barcode2D> setup)
+    {
+        SetLicensed(true);
+        var control = new Barcode2D();
+        setup(control);
+        control.Size = new Size(400, 400);
+        var stream = new MemoryStream();
+        control.Save(stream, ImageFormat.Png);
+        return new Bitmap(stream);
+    }
+
+    static Result Read(Bitmap image, BarcodeFormat format) =>
+        new BarcodeReader { Options = { PossibleFormats = new[] { format }, TryHarder = true } }.Decode(image);
+
+    /// <summary>Samples the dark modules of an n-by-n grid laid over the bounds of the dark pixels.</summary>
+    internal static bool[,] Modules(Bitmap image, int columns, int rows)
+    {
+        int left = image.Width, top = image.Height, right = -1, bottom = -1;
+        for (int y = 0; y < image.Height; y++)
+            for (int x = 0; x < image.Width; x++)
+                if (image.GetPixel(x, y).GetBrightness() < 0.5f)
+                {
+                    left = Math.Min(left, x); right = Math.Max(right, x);
+                    top = Math.Min(top, y); bottom = Math.Max(bottom, y);
+                }
+        var modules = new bool[rows, columns];
+        for (int r = 0; r < rows && right >= 0; r++)
+            for (int c = 0; c < columns; c++)
+                modules[r, c] = image.GetPixel(left + (int)((c + 0.5) * (right - left + 1) / columns), top + (int)((r + 0.5) * (bottom - top + 1) / rows)).GetBrightness() < 0.5f;
+        return modules;
+    }
+
+    [Fact]
+    public void QRCodeReadsBack()
+    {
+        var image = Draw(c => { c.Symbology = Symbology2D.QRCode; c.QRCodeErrorCorrectionLevel = QRCodeErrorCorrectionLevel.H; c.QRCodeVersion = QRCodeVersion.V4; c.Code = "HELLO 2D"; });
+        Assert.Equal("HELLO 2D", Read(image, BarcodeFormat.QR_CODE).Text);
+    }
+
+    [Fact]
+    public void DataMatrixWithFixedFormatAndTildeReadsBack()
+    {
+        var image = Draw(c => { c.Symbology = Symbology2D.DataMatrix; c.DataMatrixFormat = DataMatrixFormat.Size18x18; c.DataMatrixProcessTilde = true; c.Code = "A~d066C"; });
+        Assert.Equal("ABC", Read(image, BarcodeFormat.DATA_MATRIX).Text);
+        // The 18x18 symbol's top edge alternates dark and light, one module each.
+        var modules = Modules(image, 18, 18);
+        for (int c = 0; c < 18; c++)
+            Assert.Equal(c % 2 == 0, modules[0, c]);
+        var tooSmall = new Barcode2D { Symbology = Symbology2D.DataMatrix, DataMatrixFormat = DataMatrixFormat.Size10x10, Code = "0123456789ABCDEF" };
+        Assert.False(tooSmall.IsCodeValid);
+    }
+
+    [Fact]
+    public void MacroPdf417ReadsBackWithItsSegment()
+    {
+        var image = Draw(c => { c.Symbology = Symbology2D.PDF417; c.Pdf417SegmentCount = 3; c.Pdf417SegmentIndex = 2; c.Pdf417FileId = "017053"; c.Code = "Segment three"; });
+        var result = Read(image, BarcodeFormat.PDF_417);
+        var macro = (PDF417ResultMetadata)result.ResultMetadata[ResultMetadataType.PDF417_EXTRA_METADATA];
+        Assert.Equal("Segment three", result.Text);
+        Assert.Equal(2, macro.SegmentIndex);
+        Assert.Equal("017053", macro.FileId);
+        Assert.True(macro.IsLastSegment);
+    }
+
+    [Fact]
+    public void AztecReadsBack()
+    {
+        var image = Draw(c => { c.Symbology = Symbology2D.AztecCode; c.AztecCodeFormat = AztecCodeFormat.FullRange; c.Code = "Aztec 2D"; });
+        Assert.Equal("Aztec 2D", Read(image, BarcodeFormat.AZTEC).Text);
+    }
+
+    [Fact]
+    public void AztecRuneMatchesReference()
+    {
+        // zint -b 128 -d 25 --dump: each row's 11 modules in hex, with one padding bit.
+        string[] zint = { "ECA", "FFE", "406", "5F6", "514", "D56", "D16", "DF4", "C06", "7FE", "240" };
+        var modules = Modules(Draw(c => { c.Symbology = Symbology2D.AztecCode; c.AztecCodeFormat = AztecCodeFormat.Compact; c.AztecCodeRune = 25; }), 11, 11);
+        for (int r = 0; r < 11; r++)
+            for (int c = 0; c < 11; c++)
+                Assert.Equal((Convert.ToInt32(zint[r], 16) >> 11 - c & 1) == 1, modules[r, c]);
+    }
+
+    [Fact]
+    public void UnlicensedSaveThrows()
+    {
+        Barcode2D.LicenseKey = "any key";
+        var control = new Barcode2D { Symbology = Symbology2D.QRCode, Code = "12345", Size = new Size(100, 100) };
+        Assert.Throws<Exception>(() => control.Save(new MemoryStream(), ImageFormat.Png));
+    }
+
+    [Fact]
+    public void InvalidCodeDrawsNothing()
+    {
+        var image = Draw(c => { c.Symbology = Symbology2D.QRCode; c.QRCodeEncoding = QRCodeEncoding.Numeric; c.Code = "12A"; });
+        Assert.False(Modules(image, 1, 1)[0, 0]);
+    }
+}
