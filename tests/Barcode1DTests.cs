@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using Neodynamic.CF.Barcode1D;
 using Xunit;
 using ZXing;
@@ -8,16 +9,56 @@ using static ZXing.BarcodeFormat;
 
 public class Barcode1DTests
 {
-    /// <summary>Saves the image as a program does and reads it back; null when nothing reads.</summary>
-    static string Read(Barcode1D control, BarcodeFormat format)
+    /// <summary>Saves the image as a program does.</summary>
+    static Bitmap Image(Barcode1D control)
     {
         control.Size = new Size(600, 200);
         var stream = new MemoryStream();
         control.Save(stream, ImageFormat.Png);
-        // "]C1" stands for a leading FNC1; Codabar keeps its start and stop characters.
-        var reader = new BarcodeReader { Options = { PossibleFormats = new[] { format }, TryHarder = true, AssumeGS1 = true, ReturnCodabarStartEnd = true } };
-        return reader.Decode(new Bitmap(stream))?.Text;
+        return new Bitmap(stream);
     }
+
+    /// <summary>Reads the saved image back; null when nothing reads.</summary>
+    static Result Decode(Barcode1D control, BarcodeFormat format) =>
+        // "]C1" stands for a leading FNC1; Codabar keeps its start and stop characters.
+        new BarcodeReader { Options = { PossibleFormats = new[] { format }, TryHarder = true, AssumeGS1 = true, ReturnCodabarStartEnd = true } }.Decode(Image(control));
+
+    static string Read(Barcode1D control, BarcodeFormat format) => Decode(control, format)?.Text;
+
+    /// <summary>
+    /// The saved bars as zint's --dump prints modules, without spaces: a row of hex digits for each of the
+    /// reference's equal bands of the bars' height, a bit for each module across them. Horizontal bars are
+    /// turned upright first.
+    /// </summary>
+    [Theory]
+    [InlineData(Symbology1D.Postnet, "12345", "80A0882820888222/AAAAAAAAAAAAAAAA")]
+    [InlineData(Symbology1D.Planet, "12345678901", "AA0A22828A222828A82888A0AAA08A2/AAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA")]
+    [InlineData(Symbology1D.RM4SCC, "A1", "88828A2/AAAAAAA/220882A")]
+    [InlineData(Symbology1D.USPSFIM, "", "A88A8")]
+    [InlineData(Symbology1D.USPSHorizontalBars, "", "EEE")]
+    [InlineData(Symbology1D.Telepen, "AB", "AAB8BBB8E3B8A8A8E2AA")]
+    [InlineData(Symbology1D.Telepen, "123", "AAB8EABAE222BA22E2AA", TelepenEncoding.Numeric)]
+    [InlineData(Symbology1D.Pharmacode, "1234", "939C9C939C")]
+    public void DrawsZintsModules(Symbology1D symbology, string code, string reference, TelepenEncoding encoding = TelepenEncoding.ASCII)
+    {
+        // One module wide bars and spaces: RM4SCC's spacing as its bars, FIM D.
+        var image = Image(new Barcode1D { Symbology = symbology, Code = code, TelepenEncoding = encoding, DisplayCode = false, Postal4StateBarsSpacing = 0.02f, UspsFimPattern = FIM.D, UspsHorizontalBarsCount = 3 });
+        if (symbology == Symbology1D.USPSHorizontalBars)
+            image.RotateFlip(RotateFlipType.Rotate90FlipNone);
+        var dark = (from x in Enumerable.Range(0, image.Width) from y in Enumerable.Range(0, image.Height) where image.GetPixel(x, y).GetBrightness() < 0.5 select new Point(x, y)).ToList();
+        string[] rows = reference.Split('/');
+        int left = dark.Min(p => p.X), top = dark.Min(p => p.Y), modules = rows.Max(r => string.Concat(r.Select(h => System.Convert.ToString(System.Convert.ToInt32(h.ToString(), 16), 2).PadLeft(4, '0'))).LastIndexOf('1')) + 1;
+        float module = (dark.Max(p => p.X) + 1f - left) / modules, band = (dark.Max(p => p.Y) + 1f - top) / rows.Length;
+        bool Bar(int j, int i) => image.GetPixel(left + (int)((i + 0.5f) * module), top + (int)((j + 0.5f) * band)).GetBrightness() < 0.5;
+        Assert.Equal(reference, string.Join("/", rows.Select((r, j) => string.Concat(r.Select((_, k) => Enumerable.Range(0, 4).Sum(b => Bar(j, 4 * k + b) ? 8 >> b : 0).ToString("X"))))));
+    }
+
+    [Fact]
+    public void Ean13WithFiveDigitSupplement() =>
+        Assert.Equal("52495", Decode(new Barcode1D { Symbology = Symbology1D.EAN13, Code = "400638133393", EanUpcSupplement = Supplement.Digits5, EanUpcSupplementCode = "52495" }, EAN_13).ResultMetadata[ResultMetadataType.UPC_EAN_EXTENSION]);
+
+    [Fact]
+    public void PharmacodeOutOfRange() => Assert.False(new Barcode1D { Symbology = Symbology1D.Pharmacode, Code = "131071" }.IsCodeValid);
 
     [Fact]
     public void Code39WithChecksum() =>

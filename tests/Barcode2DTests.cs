@@ -96,6 +96,45 @@ public class Barcode2DTests
                 Assert.Equal((Convert.ToInt32(zint[r], 16) >> 11 - c & 1) == 1, modules[r, c]);
     }
 
+    /// <summary>Asserts that the drawn modules are zint's --dump rows, each row's hex without its spaces.</summary>
+    static void AssertModules(Bitmap image, int columns, params string[] zint)
+    {
+        var modules = Modules(image, columns, zint.Length);
+        for (int r = 0; r < zint.Length; r++)
+            for (int c = 0; c < columns; c++)
+                Assert.Equal((Convert.ToInt32(zint[r].Substring(c / 4, 1), 16) >> 3 - c % 4 & 1) == 1, modules[r, c]);
+    }
+
+    [Fact]
+    public void MicroPdf417MatchesReference()
+    {
+        // zint -b 84 --vers=4 -d 'Hello World 123' --dump: 4 columns by 6 rows, with the centre row address pattern.
+        var image = Draw(c => { c.Symbology = Symbology2D.MicroPDF417; c.MicroPdf417Version = MicroPdf417Version.Col4Row6; c.BarWidth = 0.03f; c.BarHeight = 0.06f; c.Code = "Hello World 123"; });
+        AssertModules(image, 99, "C8A18C9EC9CB3B411920D8C8A", "E8B82C5C2C493B9B89A7CEE8A", "ECAFDC54CF89BB1F258F92ECA",
+            "CCA11093BD88BB19096F1CCCA", "DCA3EB9D3DC89ACF85E0A2DCA", "DEA3B1DBC2C8DBF5917C64DEA");
+    }
+
+    [Fact]
+    public void Code16kMatchesReference()
+    {
+        // zint -b 23 -d 'ab12345' --dump (mode 1: set B, then set C for 2345): two rows between three separator bars.
+        var image = Draw(c => { c.Symbology = Symbology2D.Code16k; c.Code16kMode = Code16k.Mode1; c.BarWidth = c.BarHeight = 0.04f; c.Code = "ab12345"; });
+        string bar = "FFFFFFFFFFFFFFFFFC";
+        AssertModules(image, 70, bar, "E5326D3DBCB1944234", bar, "CD12289CBD9B10A264", bar);
+    }
+
+    [Fact]
+    public void MicroPdf417CodeTooLongForItsVersionIsInvalid()
+    {
+        Action<Barcode2D> setup = c => { c.Symbology = Symbology2D.MicroPDF417; c.MicroPdf417Version = MicroPdf417Version.Col1Row11; c.Code = "Hello World 123"; };
+        Assert.False(Modules(Draw(setup), 1, 1)[0, 0]);
+        var control = new Barcode2D();
+        setup(control);
+        Assert.False(control.IsCodeValid);
+        control.MicroPdf417Version = MicroPdf417Version.Auto;
+        Assert.True(control.IsCodeValid);
+    }
+
     [Fact]
     public void UnlicensedSaveThrows()
     {
