@@ -45,12 +45,10 @@ public class Barcode1DTests
         var image = Image(new Barcode1D { Symbology = symbology, Code = code, TelepenEncoding = encoding, DisplayCode = false, Postal4StateBarsSpacing = 0.02f, UspsFimPattern = FIM.D, UspsHorizontalBarsCount = 3 });
         if (symbology == Symbology1D.USPSHorizontalBars)
             image.RotateFlip(RotateFlipType.Rotate90FlipNone);
-        var dark = (from x in Enumerable.Range(0, image.Width) from y in Enumerable.Range(0, image.Height) where image.GetPixel(x, y).GetBrightness() < 0.5 select new Point(x, y)).ToList();
         string[] rows = reference.Split('/');
-        int left = dark.Min(p => p.X), top = dark.Min(p => p.Y), modules = rows.Max(r => string.Concat(r.Select(h => System.Convert.ToString(System.Convert.ToInt32(h.ToString(), 16), 2).PadLeft(4, '0'))).LastIndexOf('1')) + 1;
-        float module = (dark.Max(p => p.X) + 1f - left) / modules, band = (dark.Max(p => p.Y) + 1f - top) / rows.Length;
-        bool Bar(int j, int i) => image.GetPixel(left + (int)((i + 0.5f) * module), top + (int)((j + 0.5f) * band)).GetBrightness() < 0.5;
-        Assert.Equal(reference, string.Join("/", rows.Select((r, j) => string.Concat(r.Select((_, k) => Enumerable.Range(0, 4).Sum(b => Bar(j, 4 * k + b) ? 8 >> b : 0).ToString("X"))))));
+        // The bars span the modules up to the reference's last bar.
+        int modules = rows.Max(r => string.Concat(r.Select(h => System.Convert.ToString(System.Convert.ToInt32(h.ToString(), 16), 2).PadLeft(4, '0'))).LastIndexOf('1')) + 1;
+        DrawnModules.AssertModules(image, modules, rows);
     }
 
     [Fact]

@@ -7,6 +7,7 @@ using Neodynamic.CF.Barcode2D;
 using Xunit;
 using ZXing;
 using ZXing.PDF417;
+using static DrawnModules;
 
 public class Barcode2DTests
 {
@@ -27,24 +28,6 @@ public class Barcode2DTests
 
     static Result Read(Bitmap image, BarcodeFormat format) =>
         new BarcodeReader { Options = { PossibleFormats = new[] { format }, TryHarder = true } }.Decode(image);
-
-    /// <summary>Samples the dark modules of an n-by-n grid laid over the bounds of the dark pixels.</summary>
-    internal static bool[,] Modules(Bitmap image, int columns, int rows)
-    {
-        int left = image.Width, top = image.Height, right = -1, bottom = -1;
-        for (int y = 0; y < image.Height; y++)
-            for (int x = 0; x < image.Width; x++)
-                if (image.GetPixel(x, y).GetBrightness() < 0.5f)
-                {
-                    left = Math.Min(left, x); right = Math.Max(right, x);
-                    top = Math.Min(top, y); bottom = Math.Max(bottom, y);
-                }
-        var modules = new bool[rows, columns];
-        for (int r = 0; r < rows && right >= 0; r++)
-            for (int c = 0; c < columns; c++)
-                modules[r, c] = image.GetPixel(left + (int)((c + 0.5) * (right - left + 1) / columns), top + (int)((r + 0.5) * (bottom - top + 1) / rows)).GetBrightness() < 0.5f;
-        return modules;
-    }
 
     [Fact]
     public void QRCodeReadsBack()
@@ -90,19 +73,7 @@ public class Barcode2DTests
     {
         // zint -b 128 -d 25 --dump: each row's 11 modules in hex, with one padding bit.
         string[] zint = { "ECA", "FFE", "406", "5F6", "514", "D56", "D16", "DF4", "C06", "7FE", "240" };
-        var modules = Modules(Draw(c => { c.Symbology = Symbology2D.AztecCode; c.AztecCodeFormat = AztecCodeFormat.Compact; c.AztecCodeRune = 25; }), 11, 11);
-        for (int r = 0; r < 11; r++)
-            for (int c = 0; c < 11; c++)
-                Assert.Equal((Convert.ToInt32(zint[r], 16) >> 11 - c & 1) == 1, modules[r, c]);
-    }
-
-    /// <summary>Asserts that the drawn modules are zint's --dump rows, each row's hex without its spaces.</summary>
-    static void AssertModules(Bitmap image, int columns, params string[] zint)
-    {
-        var modules = Modules(image, columns, zint.Length);
-        for (int r = 0; r < zint.Length; r++)
-            for (int c = 0; c < columns; c++)
-                Assert.Equal((Convert.ToInt32(zint[r].Substring(c / 4, 1), 16) >> 3 - c % 4 & 1) == 1, modules[r, c]);
+        AssertModules(Draw(c => { c.Symbology = Symbology2D.AztecCode; c.AztecCodeFormat = AztecCodeFormat.Compact; c.AztecCodeRune = 25; }), 11, zint);
     }
 
     [Fact]
