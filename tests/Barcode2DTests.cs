@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using Neodynamic.CF.Barcode2D;
 using Xunit;
 using ZXing;
@@ -104,6 +105,25 @@ public class Barcode2DTests
         Assert.False(control.IsCodeValid);
         control.MicroPdf417Version = MicroPdf417Version.Auto;
         Assert.True(control.IsCodeValid);
+    }
+
+    [Fact]
+    public void ShownControlPaintsAndRedrawsANewCode()
+    {
+        // Sized while unlicensed, so no image is made before the first paint.
+        SetLicensed(false);
+        var control = new Barcode2D { Symbology = Symbology2D.QRCode, Code = "OLD CODE", Size = new Size(300, 300) };
+        SetLicensed(true);
+        using (var form = new Form { ClientSize = new Size(320, 320) })
+        {
+            form.Controls.Add(control);
+            form.Show();
+            Application.DoEvents();
+            control.Code = "NEW CODE";
+            var stream = new MemoryStream();
+            control.Save(stream, ImageFormat.Png);
+            Assert.Equal("NEW CODE", Read(new Bitmap(stream), BarcodeFormat.QR_CODE).Text);
+        }
     }
 
     [Fact]

@@ -87,21 +87,21 @@ namespace Neodynamic.CF.Barcode2D
 		/// </summary>
 		[Category("Appearance"),
 		Description("Gets or sets the barcode control border's color.")]
-		public System.Drawing.Color BorderColor {set{bc.BorderColor=value;}}
+		public System.Drawing.Color BorderColor {set{bc.BorderColor=value;this.Refresh();}}
 
 		/// <summary>
 		/// Gets or sets the barcode image border's width.
 		/// </summary>
 		[Category("Appearance"),
 		Description("Gets or sets the barcode image border's width.")]
-		public int BorderWidth{set{bc.BorderWidth=value;}}
+		public int BorderWidth{set{bc.BorderWidth=value;this.Refresh();}}
 
 		/// <summary>
 		/// Gets or sets the additional text to show in the barcode image e.g.: Client ID. Note: This is not the value to encode.
 		/// </summary>
 		[Category("Appearance"),
 		Description("Gets or sets the additional text to show in the barcode image e.g.: Client ID. Note: This is not the value to encode.")]
-		public override string Text{set{this.Refresh();bc.Text=value;}}
+		public override string Text{set{bc.Text=value;this.Refresh();}}
 
 		/// <summary>
 		/// Gets or sets the text alignment for Text property.
@@ -109,28 +109,28 @@ namespace Neodynamic.CF.Barcode2D
 		[Category("Appearance"),
 		Description("Gets or sets the text alignment for Text property."),
 		TypeConverter("typeof(Alignment)")]
-		public Alignment TextAlignment{set{bc.TextAlignment=value;}}
+		public Alignment TextAlignment{set{bc.TextAlignment=value;this.Refresh();}}
 
 		/// <summary>
 		/// Gets or sets the bars' color of the barcode.
 		/// </summary>
 		[Category("Appearance"),
 		Description("Gets or sets the bars' color of the barcode.")]
-		public System.Drawing.Color BarColor{set{bc.BarColor=value;}}
+		public System.Drawing.Color BarColor{set{bc.BarColor=value;this.Refresh();}}
 
 		/// <summary>
 		/// Gets or sets the height of the margin above the barcode bars. It's measured in inches.
 		/// </summary>
 		[Category("Layout"), 
 		Description("Gets or sets the height of the margin above the barcode bars. It's measured in inches.")]
-		public float TopMargin {set{bc.TopMargin=value;}}
+		public float TopMargin {set{bc.TopMargin=value;this.Refresh();}}
 
 		/// <summary>
 		/// Gets or sets the height of the margin below the barcode bars. It's measured in inches.
 		/// </summary>
 		[Category("Layout"), 
 		Description("Gets or sets the height of the margin below the barcode bars. It's measured in inches.")]
-		public float BottomMargin {set{bc.BottomMargin=value;}}
+		public float BottomMargin {set{bc.BottomMargin=value;this.Refresh();}}
 
 
 		#endregion
@@ -143,7 +143,7 @@ namespace Neodynamic.CF.Barcode2D
 		/// </summary>
 		[Category("Barcode"), 
 		Description("Gets or sets the value to encode.")]
-		public string Code{set{this.Refresh();bc.Code=value;}}
+		public string Code{set{bc.Code=value;this.Refresh();}}
 
 		/// <summary>
 		/// Gets a value indicating whether the value to encode specified in the Code property is valid based on the Barcode Symbology specified in the Symbology property.
@@ -158,34 +158,34 @@ namespace Neodynamic.CF.Barcode2D
 		[Category("Barcode"), 
 		Description("Gets or sets the barcode symbology to generate."),
 		TypeConverter("typeof(Symbology2D)")]
-		public Symbology2D Symbology{set{this.Refresh();bc.Symbology=value;}}
+		public Symbology2D Symbology{set{bc.Symbology=value;this.Refresh();}}
 
 		/// <summary>
 		/// Gets or sets the bars' height of the barcode. It's measured in inches.
 		/// </summary>
 		[Category("Barcode"), Description("Gets or sets the bars' height of the barcode. It's measured in inches.")]
-		public float BarHeight {set{this.Refresh();bc.B=value;}}
+		public float BarHeight {set{bc.B=value;this.Refresh();}}
 		
 		/// <summary>
 		/// Gets or sets the narrow bars' width of the barcode. In barcode terminology this is X value. It's measured in inches.
 		/// </summary>
 		[Category("Barcode"), 
 		Description("Gets or sets the narrow bars' width of the barcode. In barcode terminology this is X value. It's measured in inches.")]
-		public float BarWidth {set{this.Refresh();bc.X=value;}}
+		public float BarWidth {set{bc.X=value;this.Refresh();}}
 
 		/// <summary>
 		/// Gets or sets the wide bars' width compared to the narrow bars' width. In barcode terminology this is N value.
 		/// </summary>
 		[Category("Barcode"),
 		Description("Gets or sets the wide bars' width compared to the narrow bars' width. In barcode terminology this is N value.")]
-		public int BarRatio {set{this.Refresh();bc.N=value;}}
+		public int BarRatio {set{bc.N=value;this.Refresh();}}
 
 		/// <summary>
 		/// Gets or sets the quiet zone's width. It's measured in inches.
 		/// </summary>
 		[Category("Barcode"), 
 		Description("Gets or sets the quiet zone's width. It's measured in inches.")]
-		public float QuietZoneWidth {set{this.Refresh();bc.QuietZoneWidth=value;}}
+		public float QuietZoneWidth {set{bc.QuietZoneWidth=value;this.Refresh();}}
 
 		#region "Barcode Code16k Options"
 
@@ -195,7 +195,7 @@ namespace Neodynamic.CF.Barcode2D
 			[Category("Symbology - Code 16k"),
 			Description("Gets or sets the mode to use for Code16k symbology. Modes supported are: Mode 0, 1, and 2."),
 			TypeConverter("typeof(Code16k)")]
-			public Code16k Code16kMode {set{this.Refresh();bc.Code16kMode=value;}}
+			public Code16k Code16kMode {set{bc.Code16kMode=value;this.Refresh();}}
 		#endregion
 
 		#region "Barcode DataMatrix Options"
@@ -205,14 +205,14 @@ namespace Neodynamic.CF.Barcode2D
 			/// </summary>
 			[Category("Symbology - DataMatrix"), 
 			Description("Gets or sets the module size. It's measured in inches.")]
-			public float DataMatrixModuleSize {set{this.Refresh();bc.DataMatrixModuleSize=value;}}
+			public float DataMatrixModuleSize {set{bc.DataMatrixModuleSize=value;this.Refresh();}}
 			
 			/// <summary>
 			/// Gets or sets whether tilde character should be processed when DataMatrix code is being generated.
 			/// </summary>
 			[Category("Symbology - DataMatrix"), 
 			Description("Gets or sets whether tilde character should be processed when DataMatrix code is being generated.")]
-			public bool DataMatrixProcessTilde {set{this.Refresh();bc.DataMatrixProcessTilde=value;}}
+			public bool DataMatrixProcessTilde {set{bc.DataMatrixProcessTilde=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the DataMatrix Format to use on that symbology.
@@ -220,7 +220,7 @@ namespace Neodynamic.CF.Barcode2D
 			[Category("Symbology - DataMatrix"),
 			Description("Gets or sets the DataMatrix Format to use on that symbology."),
 			TypeConverter("typeof(DataMatrixFormat)")]
-			public DataMatrixFormat DataMatrixFormat {set{this.Refresh();bc.DataMatrixFormat=value;}}
+			public DataMatrixFormat DataMatrixFormat {set{bc.DataMatrixFormat=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the DataMatrix Encoding to use on that symbology.
@@ -228,7 +228,7 @@ namespace Neodynamic.CF.Barcode2D
 			[Category("Symbology - DataMatrix"),
 			Description("Gets or sets the DataMatrix Encoding to use on that symbology."),
 			TypeConverter("typeof(DataMatrixEncoding)")]
-			public DataMatrixEncoding DataMatrixEncoding {set{this.Refresh();bc.DataMatrixEncoding=value;}}
+			public DataMatrixEncoding DataMatrixEncoding {set{bc.DataMatrixEncoding=value;this.Refresh();}}
 		#endregion
 
 		#region "PDF417 Options"
@@ -238,14 +238,14 @@ namespace Neodynamic.CF.Barcode2D
 			/// </summary>
 			[Category("Symbology - PDF417"), 
 			Description("Gets or sets the number of rows to use for PDF417 symbology.")]
-			public int Pdf417Rows {set{this.Refresh();bc.Pdf417Rows=value;}}
+			public int Pdf417Rows {set{bc.Pdf417Rows=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the number of columns to use for PDF417 symbology.
 			/// </summary>
 			[Category("Symbology - PDF417"), 
 			Description("Gets or sets the number of columns to use for PDF417 symbology.")]
-			public int Pdf417Columns {set{this.Refresh();bc.Pdf417Columns=value;}}
+			public int Pdf417Columns {set{bc.Pdf417Columns=value;this.Refresh();}}
 			
 			/// <summary>
 			/// Gets or sets the Error Correction Level to apply for PDF417 symbology.
@@ -253,7 +253,7 @@ namespace Neodynamic.CF.Barcode2D
 			[Category("Symbology - PDF417"),
 			Description("Gets or sets the Error Correction Level to apply for PDF417 symbology."),
 			TypeConverter("typeof(Pdf417ErrorCorrection)")]
-			public Pdf417ErrorCorrection Pdf417ErrorCorrectionLevel {set{this.Refresh();bc.Pdf417ErrorCorrectionLevel=value;}}
+			public Pdf417ErrorCorrection Pdf417ErrorCorrectionLevel {set{bc.Pdf417ErrorCorrectionLevel=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the Compaction Type to apply for PDF417 symbology.
@@ -261,49 +261,49 @@ namespace Neodynamic.CF.Barcode2D
 			[Category("Symbology - PDF417"),
 			Description("Gets or sets the Compaction Type to apply for PDF417 symbology."),
 			TypeConverter("typeof(Pdf417CompactionType)")]
-			public Pdf417CompactionType Pdf417CompactionType {set{this.Refresh();bc.Pdf417CompactionType=value;}}
+			public Pdf417CompactionType Pdf417CompactionType {set{bc.Pdf417CompactionType=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets whether the right side of PDF417 barcode is truncated (removed).
 			/// </summary>
 			[Category("Symbology - PDF417"), 
 			Description("Gets or sets whether the right side of PDF417 barcode is truncated (removed).")]
-			public bool Pdf417Truncated {set{this.Refresh();bc.Pdf417Truncated=value;}}
+			public bool Pdf417Truncated {set{bc.Pdf417Truncated=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the Segment Index for a Macro PDF417 symbol. Its value must be 0 (zero) up to 99998 and must be less than the value in Pdf417SegmentCount property.
 			/// </summary>
 			[Category("Symbology - PDF417"), 
 			Description("Gets or sets the Segment Index for a Macro PDF417 symbol. Its value must be 0 (zero) up to 99998 and must be less than the value in Pdf417SegmentCount property.")]
-			public int Pdf417SegmentIndex {set{this.Refresh();bc.Pdf417SegmentIndex=value;}}
+			public int Pdf417SegmentIndex {set{bc.Pdf417SegmentIndex=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the number of Macro PDF417 symbols. Its value must be less than or equal to 99999.
 			/// </summary>
 			[Category("Symbology - PDF417"), 
 			Description("Gets or sets the number of Macro PDF417 symbols. Its value must be less than or equal to 99999.")]
-			public int Pdf417SegmentCount {set{this.Refresh();bc.Pdf417SegmentCount=value;}}
+			public int Pdf417SegmentCount {set{bc.Pdf417SegmentCount=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the File ID of the Macro PDF417 symbol. Its value must be a sequence of codewords (Each codeword value must be a number between 000 and 899) and must be the same for all data segments.
 			/// </summary>
 			[Category("Symbology - PDF417"), 
 			Description("Gets or sets the File ID of the Macro PDF417 symbol. Its value must be a sequence of codewords (Each codeword value must be a number between 000 and 899) and must be the same for all data segments.")]
-			public string Pdf417FileId {set{this.Refresh();bc.Pdf417FileId=value;}}
+			public string Pdf417FileId {set{bc.Pdf417FileId=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the ratio of the height to the overall width of the PDF417 symbol. Its value must be 0 (zero) up to 1 (one).
 			/// </summary>
 			[Category("Symbology - PDF417"), 
 			Description("Gets or sets the ratio of the height to the overall width of the PDF417 symbol. Its value must be 0 (zero) up to 1 (one).")]
-			public float Pdf417AspectRatio {set{this.Refresh();bc.Pdf417AspectRatio=value;}}
+			public float Pdf417AspectRatio {set{bc.Pdf417AspectRatio=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the MicroPDF417 version (a predefined combinations of numbers of columns and rows) to be generated.
 			/// </summary>
 			[Category("Symbology - PDF417"),
 			Description("Gets or sets the MicroPDF417 version (a predefined combinations of numbers of columns and rows) to be generated.")]
-			public MicroPdf417Version MicroPdf417Version {set{this.Refresh();bc.MicroPdf417Version=value;}}
+			public MicroPdf417Version MicroPdf417Version {set{bc.MicroPdf417Version=value;this.Refresh();}}
 
 		#endregion
 
@@ -314,7 +314,7 @@ namespace Neodynamic.CF.Barcode2D
 			/// </summary>
 			[Category("Symbology - QR Code"), 
 			Description("Gets or sets the module size. It's measured in inches.")]
-			public float QRCodeModuleSize {set{this.Refresh();bc.QRCodeModuleSize=value;}}
+			public float QRCodeModuleSize {set{bc.QRCodeModuleSize=value;this.Refresh();}}
 			
 			/// <summary>
 			/// Gets or sets the QR Code Encoding to use on that symbology.
@@ -322,7 +322,7 @@ namespace Neodynamic.CF.Barcode2D
 			[Category("Symbology - QR Code"),
 			Description("Gets or sets the QR Code Encoding to use on that symbology."),
 			TypeConverter("typeof(QRCodeEncoding)")]
-			public QRCodeEncoding QRCodeEncoding {set{this.Refresh();bc.QRCodeEncoding=value;}}
+			public QRCodeEncoding QRCodeEncoding {set{bc.QRCodeEncoding=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the Error Correction Level to apply for QR Code symbology.
@@ -330,7 +330,7 @@ namespace Neodynamic.CF.Barcode2D
 			[Category("Symbology - QR Code"),
 			Description("Gets or sets the Error Correction Level to apply for QR Code symbology."),
 			TypeConverter("typeof(QRCodeErrorCorrectionLevel)")]
-			public QRCodeErrorCorrectionLevel QRCodeErrorCorrectionLevel {set{this.Refresh();bc.QRCodeErrorCorrectionLevel=value;}}
+			public QRCodeErrorCorrectionLevel QRCodeErrorCorrectionLevel {set{bc.QRCodeErrorCorrectionLevel=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the QR Code Version to use on that symbology.
@@ -338,7 +338,7 @@ namespace Neodynamic.CF.Barcode2D
 			[Category("Symbology - QR Code"),
 			Description("Gets or sets the QR Code Version to use on that symbology."),
 			TypeConverter("typeof(QRCodeVersion)")]
-			public QRCodeVersion QRCodeVersion {set{this.Refresh();bc.QRCodeVersion=value;}}
+			public QRCodeVersion QRCodeVersion {set{bc.QRCodeVersion=value;this.Refresh();}}
 
 		#endregion
 
@@ -350,28 +350,28 @@ namespace Neodynamic.CF.Barcode2D
 			/// </summary>
 			[Category("Symbology - Aztec Code"), 
 			Description("Gets or sets the module size. It's measured in inches.")]
-			public float AztecCodeModuleSize {set{this.Refresh();bc.AztecCodeModuleSize=value;}}
+			public float AztecCodeModuleSize {set{bc.AztecCodeModuleSize=value;this.Refresh();}}
 			
 			/// <summary>
 			/// Gets or sets the Aztec Code Format to use on that symbology.
 			/// </summary>
 			[Category("Symbology - Aztec Code"),
 			Description("Gets or sets the Aztec Code Format to use on that symbology.")]
-			public AztecCodeFormat AztecCodeFormat {set{this.Refresh();bc.AztecCodeFormat=value;}}
+			public AztecCodeFormat AztecCodeFormat {set{bc.AztecCodeFormat=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the Error Correction Percentage to apply for Aztec Code symbology. Default is 23.
 			/// </summary>
 			[Category("Symbology - Aztec Code"),
 			Description("Gets or sets the Error Correction Percentage to apply for Aztec Code symbology. Default is 23.")]
-			public int AztecCodeErrorCorrection {set{this.Refresh();bc.AztecCodeErrorCorrection=value;}}
+			public int AztecCodeErrorCorrection {set{bc.AztecCodeErrorCorrection=value;this.Refresh();}}
 
 			/// <summary>
 			/// Gets or sets the Aztec Code Rune value. It must be a value from 0 to 255 and is available for Aztec Code Compact Format only.
 			/// </summary>
 			[Category("Symbology - Aztec Code"),
 			Description("Gets or sets the Aztec Code Rune value. It must be a value from 0 to 255 and is available for Aztec Code Compact Format only.")]
-			public int AztecCodeRune {set{this.Refresh();bc.AztecCodeRune=value;}}
+			public int AztecCodeRune {set{bc.AztecCodeRune=value;this.Refresh();}}
 		
 		#endregion
 
@@ -405,8 +405,8 @@ namespace Neodynamic.CF.Barcode2D
 			if (!_cfLicenseValidated)
 				throw new Exception("License error: This component should be licensed. Please visit Neodynamic's web site at: http://www.barcodevendor.example/EmbeddedControls");
 			
-			// imgBitmap stays null until the first licensed, unsuspended resize. In that case
-			// nothing is written and no error is raised.
+			// imgBitmap stays null until the first licensed, unsuspended resize or paint. In that
+			// case nothing is written and no error is raised.
 			if (imgBitmap != null)
 			{
 				imgBitmap.Save(stream, format);
@@ -453,7 +453,7 @@ namespace Neodynamic.CF.Barcode2D
 				return;
 
 			_drawingSuspended = false;
-			// This queues a repaint of the current image. It does not regenerate the image.
+			// This queues a repaint, which regenerates the image with the current settings.
 			this.Invalidate();
 		}
 
@@ -470,9 +470,9 @@ namespace Neodynamic.CF.Barcode2D
 		#region "Event Handlers"
 
 		/// <summary>
-		/// All drawing happens here rather than in OnPaint. The off-screen image from
-		/// GenerateBarcode is stretched onto ClientRectangle. Its size matched the client size when
-		/// it was last generated, so normally it is drawn 1:1.
+		/// All drawing happens here rather than in OnPaint. The off-screen image is generated anew
+		/// at the client size, so settings changed since the last paint are shown, and then drawn
+		/// 1:1 onto ClientRectangle.
 		/// </summary>
 		protected override void OnPaintBackground(PaintEventArgs e)
 		{
@@ -484,6 +484,7 @@ namespace Neodynamic.CF.Barcode2D
 
 			// The background is cleared to BackColor before the image is drawn over it.
 			e.Graphics.Clear(this.BackColor);
+			GenerateBarcode();
 
 			// A copy is drawn and disposed straight after. The original image is only read for its
 			// width and height.
@@ -512,9 +513,9 @@ namespace Neodynamic.CF.Barcode2D
 			if (_drawingSuspended)
 				return;
 
-			// This is the only call to GenerateBarcode. The property setters call Refresh, which
-			// only repaints the existing image, so new settings reach the drawn barcode only after
-			// a resize while licensed and not suspended.
+			// The property setters store their value and then call Refresh, whose paint regenerates
+			// the image. Generating here as well keeps the image current for Save on a control that
+			// is not shown.
 			GenerateBarcode();
 		}
 
@@ -547,8 +548,10 @@ namespace Neodynamic.CF.Barcode2D
 		float imgScale = 0;
 		void GenerateBarcode()
 		{
-			// Only one off-screen image is kept per control, so the previous one is released
-			// before a new one is created at the current client size.
+			// Only one off-screen image is kept per control, so the previous one and its Graphics
+			// are released before a new one is created at the current client size.
+			if (gBitmap != null)
+				gBitmap.Dispose();
 			if (imgBitmap != null)
 				imgBitmap.Dispose();
 
@@ -557,7 +560,8 @@ namespace Neodynamic.CF.Barcode2D
 			gBitmap = Graphics.FromImage(imgBitmap);
 
 			//create a small image used to measure the barcode
-			Graphics gBrush = Graphics.FromImage(new Bitmap(40, 40));
+			Bitmap imgBrush = new Bitmap(40, 40);
+			Graphics gBrush = Graphics.FromImage(imgBrush);
 
 			//set Barcode rendering options
 			gBitmap.Clear(this.BackColor);
@@ -568,6 +572,8 @@ namespace Neodynamic.CF.Barcode2D
 			//define renderWidth and renderHeight based on Barcode size and Container rendering size and scale factor
 			renderWidth = bc.getBarcodeWidth(gBrush);
 			renderHeight = bc.getBarcodeHeight(gBrush);
+			gBrush.Dispose();
+			imgBrush.Dispose();
 
 			//scale is calculated based on the smaller scale factor (width or height)
 			float scaleW = (float)(imgBitmap.Width / renderWidth);
@@ -586,6 +592,7 @@ namespace Neodynamic.CF.Barcode2D
 			// This transform applies to every later drawing call on gBitmap, including those made
 			// through gBarcode, because both refer to the same Graphics.
 			gBitmap.Transform = ctm;
+			ctm.Dispose();
 		
 
 			//Set Barcode specific rendering options
