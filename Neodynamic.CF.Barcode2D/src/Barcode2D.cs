@@ -576,10 +576,10 @@ namespace Neodynamic.CF.Barcode2D
 			imgBrush.Dispose();
 
 			//scale is calculated based on the smaller scale factor (width or height)
-			float scaleW = (float)(imgBitmap.Width / renderWidth);
+			float scaleW = imgBitmap.Width / renderWidth;
 			// Worked example: a 200x100 client and a 50x40 measured barcode give scaleW = 4 and
 			// scaleH = 2.5.
-			float scaleH = (float)(imgBitmap.Height / renderHeight);
+			float scaleH = imgBitmap.Height / renderHeight;
 
 			// Taking the smaller factor keeps the whole barcode inside the image. With the numbers
 			// above, imgScale is 2.5, the barcode becomes 125x100, and it fills the height while
