@@ -560,8 +560,8 @@ namespace Neodynamic.CF.Barcode2D
 			gBitmap = Graphics.FromImage(imgBitmap);
 
 			//create a small image used to measure the barcode
-			Bitmap imgBrush = new Bitmap(40, 40);
-			Graphics gBrush = Graphics.FromImage(imgBrush);
+			Bitmap imgMeasure = new Bitmap(40, 40);
+			Graphics gMeasure = Graphics.FromImage(imgMeasure);
 
 			//set Barcode rendering options
 			gBitmap.Clear(this.BackColor);
@@ -570,10 +570,10 @@ namespace Neodynamic.CF.Barcode2D
 			gBitmap.SmoothingMode = SmoothingMode.AntiAlias;
 
 			//define renderWidth and renderHeight based on Barcode size and Container rendering size and scale factor
-			renderWidth = bc.getBarcodeWidth(gBrush);
-			renderHeight = bc.getBarcodeHeight(gBrush);
-			gBrush.Dispose();
-			imgBrush.Dispose();
+			renderWidth = bc.getBarcodeWidth(gMeasure);
+			renderHeight = bc.getBarcodeHeight(gMeasure);
+			gMeasure.Dispose();
+			imgMeasure.Dispose();
 
 			//scale is calculated based on the smaller scale factor (width or height)
 			float scaleW = imgBitmap.Width / renderWidth;
